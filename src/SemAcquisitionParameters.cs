@@ -385,12 +385,13 @@ namespace Plugin.SEM.Model.Project
 
         #endregion
         /// <summary>
-        /// The copy is neither returned nor stored, so the caller gets nothing back.
+        /// Returns a new instance with this one's values copied into it.
         /// </summary>
-        public void Clone()
+        public ISemAcquisitionParameters Clone()
         {
             SemAcquisitionParameters clone = new SemAcquisitionParameters();
             clone.CopyFrom(this);
+            return clone;
         }
         public void CopyFrom(IAcquisitionParameters iAcquisitionParameters)
         {
@@ -455,15 +456,15 @@ namespace Plugin.SEM.Model.Project
                 foreach (IAutofunctionDefinition autofunction in acquisitionParametersOther.AutofunctionsDefinitions)
                 {
                     var autofunctionLocal = new AutofunctionDefinition();
-                    // The selected fields are not copied, so each definition's selection is left
-                    // as a new AutofunctionDefinition sets it.
-                    autofunctionLocal.CopyFrom(autofunction, copySelectedFields: false);
+                    // The selection flags, name and settings are copied; the reduced area is not,
+                    // so each copied definition starts without a reduced area guid.
+                    autofunctionLocal.CopyFrom(autofunction, alsoReducedAreas: false);
                     AutofunctionsDefinitions.Add(autofunctionLocal);
                 }
                 ReducedAreaParameters.CopyFrom(acquisitionParametersOther.ReducedAreaParameters);
                 FocusSettings.CopyFrom(acquisitionParametersOther.FocusSettings);
-                // This list is appended to and not cleared first. Copying into an instance that
-                // already has entries adds more entries.
+                // Cleared and refilled with new copies, like the definitions above.
+                AutofunctionSelectedTilesLists.Clear();
                 foreach (var old in acquisitionParametersOther.AutofunctionSelectedTilesLists)
                 {
                     var newItem = new SelectedTileList();

@@ -29,7 +29,7 @@ namespace Plugin.SEM.Model.Project
 
         /// <summary>
         /// Maps each concrete sub-settings type to the name of the property that holds it here.
-        /// AligningSettings and VersionInfo have no entry.
+        /// VersionInfo has no entry.
         /// </summary>
         static readonly Dictionary<Type, String> nameOfProperty = new Dictionary<Type, string>()
         {
@@ -42,6 +42,7 @@ namespace Plugin.SEM.Model.Project
             {typeof(EmailNotificationSettings), "EmailNotification"},
             {typeof(DebrisAnalysisSettings), "DebrisAnalysis"},
             {typeof(ImageAnalysisSettings), "ImageAnalysis"},
+            {typeof(AligningSettings), "AligningSettings"},
             {typeof(XtuiSettings), "XtuiSettings"},
             {typeof(TemplatesSettings), "TemplatesSettings" }
         };
@@ -257,8 +258,8 @@ namespace Plugin.SEM.Model.Project
             }
             else
             {
-                // Senders whose type is not in the map, such as AligningSettings, pass the inner
-                // property name through unchanged. A listener can then get a name that is not a
+                // Senders whose type is not in the map pass the inner property name through
+                // unchanged. A listener can then get a name that is not a
                 // property of this class.
                 OnPropertyChanged(e.PropertyName);
             }

@@ -1,6 +1,7 @@
 using Plugin.SEM.Datastructures;
 using Plugin.SEM.Interfaces;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Reflection;
 
 namespace Plugin.SEM.Model.Project
@@ -32,10 +33,9 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         private SemAppSettingsProxy()
         {
-            // This first object is stored in the field directly, not through the BackingObject
-            // setter, so its PropertyChanged is not forwarded until a later assignment replaces
-            // it.
-            this.backingObject = new SemAppSettings();
+            // Assigned through the BackingObject setter, so the first object's changes are
+            // forwarded as well.
+            this.BackingObject = new SemAppSettings();
         }
 
         public ISemAppSettings BackingObject
@@ -61,16 +61,16 @@ namespace Plugin.SEM.Model.Project
                 }
 
                 // After the swap every value may differ, so the proxy announces the property
-                // itself and then each public instance property of ISemAppSettings by name,
-                // letting bindings re-read all of them.
+                // itself and then each property of ISemAppSettings and of its base interfaces by
+                // name, letting bindings re-read all of them.
                 OnPropertyChanged("BackingObject");
 
-                // Properties declared on ISemAppSettingsNoExtDep or other inherited interfaces are
-                // not listed here, since reflection over an interface type does not return members
-                // of its base interfaces.
-                foreach (var pi in typeof(ISemAppSettings).GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                foreach (var type in typeof(ISemAppSettings).GetInterfaces().Prepend(typeof(ISemAppSettings)))
                 {
-                    OnPropertyChanged(pi.Name);
+                    foreach (var pi in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                    {
+                        OnPropertyChanged(pi.Name);
+                    }
                 }
             }
         }

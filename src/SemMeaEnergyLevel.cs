@@ -167,9 +167,6 @@ namespace Plugin.SEM.Model.Project
             newEnergyLevel.SemMeaEnergyLevelOptics.CopyFrom(obj.SemMeaEnergyLevelOptics);
             newEnergyLevel.SemMeaAligningResults = new Dictionary<AutoFunctionInfo, AutofunctionResult>(obj.SemMeaAligningResults);
             newEnergyLevel.NumberOfFrames = obj.NumberOfFrames;
-            // This subscribes the same handler a second time, so each optics change raises two
-            // notifications on the copy.
-            newEnergyLevel.RegisterForChanges();
             return newEnergyLevel;
         }
 

@@ -96,9 +96,7 @@ namespace Plugin.SEM.Model.Project
         public bool UseNumberOfFrames
         {
             get { return MeaSettings.UseNumberOfFrames; }
-            // This setter has no IsCustom guard, so it writes into whichever settings MeaSettings
-            // currently resolves to, including another layer's.
-            set { MeaSettings.UseNumberOfFrames = value; }
+            set { if (IsCustom) MeaSettings.UseNumberOfFrames = value; }
         }
 
         /// <summary>

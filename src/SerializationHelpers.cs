@@ -20,7 +20,7 @@ namespace Plugin.SEM.Model.Project
         /// The assembly name.
         /// </param>
         /// <returns>
-        /// All serializable types of the assembly, or null if it could not be loaded.
+        /// All serializable types of the assembly, or an empty list if it could not be loaded.
         /// </returns>
         public static IEnumerable<Type> GetAllSerializableTypes(string assemblyName)
         {
@@ -55,10 +55,9 @@ namespace Plugin.SEM.Model.Project
             }
             catch (Exception e)
             {
-                // Any failure, including a missing file, is logged and turns into a null result,
-                // so callers must handle null as well as an empty list.
+                // Any failure, including a missing file, is logged and turns into an empty list.
                 Log.Info(typeof(SerializationHelpers), "Unable to load types from assembly: " + assemblyName + ", Exception: " + e.Message, "GetAllSerializableTypes", Array.Empty<object>());
-                return null;
+                return new List<Type>();
             }
         }
         private static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)

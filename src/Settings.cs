@@ -149,6 +149,7 @@ namespace Plugin.SEM.Model.Project
         public TemplatesSettings()
         {
             Initialize();
+            DefaultTemplates.PropertyChanged += DefaultTemplates_PropertyChanged;
         }
 
         /// <summary>
@@ -165,8 +166,8 @@ namespace Plugin.SEM.Model.Project
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            // The handler is attached only after deserialization, so changes to the dictionary of
-            // an instance built by the constructor are not reported through DefaultTemplates.
+            // The loaded dictionary replaces the one made in OnDeserializing, so the handler is
+            // attached to it here; the constructor attaches it for a new instance.
             DefaultTemplates.PropertyChanged += DefaultTemplates_PropertyChanged;
         }
 

@@ -1,12 +1,9 @@
-using Common.Metadata.MetadataQuantified;
-using Common.SAL.Microscope.SigmaPlus.Extensions;
 using Maps.Common.Utils;
 using Maps.LoggingService;
 using Plugin.SEM.Autofunctions;
 using Plugin.SEM.Datastructures.Enums;
 using Plugin.SEM.Interfaces;
 using Plugin.SEM.Interfaces.Enums;
-using Plugin.SEM.Interfaces.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,7 +87,7 @@ namespace Plugin.SEM.Model.Project.Material
 
                 //add some default material
                 AZDensityCurveMaterial material = new AZDensityCurveMaterial(
-                    ID: "F9A6BD12-986B-42AA-B570-F651BE1E78F9",
+                    iD: "F9A6BD12-986B-42AA-B570-F651BE1E78F9",
                     name: "Biological Sample (default)",
                     defaultFirstSliceDepth: 10,
                     defaultLastSliceDepth: 50,

@@ -1,0 +1,25 @@
+namespace Plugin.SEM.Interfaces.Enums
+{
+    public enum JobType
+    {
+        FullTilesetAcquisition
+    }
+
+    public enum AcquisitionType
+    {
+        Straight
+    }
+
+    public enum AutofunctionType
+    {
+    }
+
+    public enum MaterialType
+    {
+        AZDensityCurve
+    }
+
+    public enum AcquisitionOrder
+    {
+    }
+}
