@@ -47,14 +47,11 @@ namespace Maps.Common.Utils
     public sealed class CultureBlock : IDisposable
     {
         private readonly CultureInfo culture;
-        private readonly CultureInfo uiCulture;
 
         private CultureBlock()
         {
             culture = Thread.CurrentThread.CurrentCulture;
-            uiCulture = Thread.CurrentThread.CurrentUICulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
         }
 
         public static CultureBlock UseInvariantCulture()
@@ -65,7 +62,6 @@ namespace Maps.Common.Utils
         public void Dispose()
         {
             Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = uiCulture;
         }
     }
 }
