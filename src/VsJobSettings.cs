@@ -222,6 +222,9 @@ namespace Plugin.SEM.Model.Project
         private void AttachEvents()
         {
             PolishingParameters.PropertyChanged += settings_PropertyChanged;
+            // The setter may have hooked this instance already, so it is unhooked first and is
+            // never hooked twice.
+            SurfaceAnalysisAreaParameters.PropertyChanged -= SurfaceAnalysisAreaParameters_PropertyChanged;
             SurfaceAnalysisAreaParameters.PropertyChanged += SurfaceAnalysisAreaParameters_PropertyChanged;
         }
 
