@@ -36,10 +36,6 @@ namespace Plugin.SEM.Infrastructure.Shared
     [DataContract]
     public class Pair<T>
     {
-        public Pair()
-        {
-        }
-
         public Pair(T x, T y)
         {
             X = x;
