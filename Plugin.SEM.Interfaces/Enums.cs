@@ -12,6 +12,7 @@ namespace Plugin.SEM.Interfaces.Enums
 
     public enum AutofunctionType
     {
+        None
     }
 
     public enum MaterialType
@@ -21,5 +22,6 @@ namespace Plugin.SEM.Interfaces.Enums
 
     public enum AcquisitionOrder
     {
+        None
     }
 }

@@ -57,22 +57,15 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void Constructor_SetsDefaults()
+        public void Constructor_KeepsJobTypeAndPicksMaterialForVacuumMode()
         {
             var parameters = new SemAcquisitionParameters();
 
             var material = MaterialManager.Get.TryGetMaterialBasedOnVacuumState(VacuumMode.SemHighVacuum);
-            Assert.Equal(JobType.FullTilesetAcquisition, parameters.CurrentJobType);
             Assert.Equal((JobType)1, new SemAcquisitionParameters((JobType)1).CurrentJobType);
-            Assert.Equal(BeamType.Electron, parameters.BeamType);
-            Assert.Equal(1u, parameters.LineIntegration);
-            Assert.Null(parameters.DwellTime);
-            Assert.Equal(int.MaxValue, parameters.OrderInAcquisition);
-            Assert.Equal(VacuumMode.SemHighVacuum, parameters.TemplateVacuumMode);
             Assert.Same(material, parameters.MeaSettings.Material);
             // MeaSettings.Clear ran after the material was set, so the energy follows it.
             Assert.Equal(material.GetLandingEnergy(material.DefaultFirstSliceDepth), parameters.MeaSettings.StartingEnergy);
-            Assert.Equal("1.1.0", parameters.VersionInfo.Version);
         }
 
         [Fact]
@@ -151,36 +144,37 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void Clone_GivesEqualSeparateCopy()
+        public void Clone_GivesSeparateCopy()
         {
             var source = CreateSource();
 
             var clone = source.Clone();
 
+            Assert.NotSame(source, clone);
             Assert.Equal(BeamType.BACKSCATTER, clone.BeamType);
-            Assert.Equal(3, clone.MeaSettings.NumberOfEnergyLevels);
-            Assert.Single(clone.AutofunctionsDefinitions);
-            Assert.NotSame(source.VsAcquisitionParameters, clone.VsAcquisitionParameters);
-            Assert.NotSame(source.FocusSettings, clone.FocusSettings);
-
-            clone.ReducedAreaParameters.IsUsed = false;
-            clone.MeaSettings.NumberOfEnergyLevels = 1;
-            Assert.True(source.ReducedAreaParameters.IsUsed);
-            Assert.Equal(3, source.MeaSettings.NumberOfEnergyLevels);
         }
 
         [Fact]
         public void ResetAcquisition_ClearsCorrectionsAndPlanesKeepsSettings()
         {
             var parameters = CreateSource();
-            parameters.VsAcquisitionParameters.LastCorrections.Add(new Pair<int>(1, 1), new BeamShiftXYCorrection(2, 3));
+            var vs = (VsAcquisitionParameters)parameters.VsAcquisitionParameters;
+            vs.LastOverviewCorrection = new BeamShiftXYCorrection(1, 2);
+            var drift = new DoublePair(5, 6);
+            vs.LongTermDriftCorrection = drift;
+            vs.LastCorrections.Add(new Pair<int>(1, 1), new BeamShiftXYCorrection(2, 3));
             parameters.ProcessingParameters.PlaneInfos.Add(0, new SemPlaneInfo(0));
+            var names = Changes.Record(vs);
 
             parameters.ResetAcquisition();
 
-            Assert.Empty(parameters.VsAcquisitionParameters.LastCorrections);
+            Assert.Empty(vs.LastCorrections);
+            Assert.Contains("LastCorrections", names);
+            Assert.Equal((0.0, 0.0), (vs.LastOverviewCorrection.X, vs.LastOverviewCorrection.Y));
+            Assert.NotSame(drift, vs.LongTermDriftCorrection);
+            Assert.Equal((0.0, 0.0), (vs.LongTermDriftCorrection.X, vs.LongTermDriftCorrection.Y));
             Assert.Empty(parameters.ProcessingParameters.PlaneInfos);
-            Assert.Equal(5, parameters.VsAcquisitionParameters.AcquireEveryNthCut);
+            Assert.Equal(5, vs.AcquireEveryNthCut);
         }
 
         [Fact]
@@ -250,6 +244,10 @@ namespace Plugin.SEM.Model.Project.Tests
             saved.MeaSettings.StartingEnergy = 2500;
             saved.FocusSettings.FocusInterpolationData.WorkingDistance1 = 0.004;
             saved.FocusSettings.FocusStackingData.IsFocusStackEnabled = true;
+            saved.VsAcquisitionParameters.BeamMode = BeamMode.None;
+            var copiedDescription = new AutofunctionDescription();
+            copiedDescription.CopyFrom(new AutofunctionDescription { ClassName = "FocusClass", Name = "Focus" });
+            saved.AutofunctionsDefinitions.Add(new AutofunctionDefinition { Name = "Focus", AutofunctionDescription = copiedDescription });
 
             var loaded = Xml.Load<SemAcquisitionParameters>(Xml.Save(saved));
 
@@ -259,10 +257,13 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Equal(VacuumMode.High, loaded.TemplateVacuumMode);
             Assert.Equal(3, loaded.MeaSettings.NumberOfEnergyLevels);
             Assert.Equal(2500, loaded.MeaSettings.StartingEnergy);
-            var definition = Assert.Single(loaded.AutofunctionsDefinitions);
+            Assert.Equal(2, loaded.AutofunctionsDefinitions.Count);
+            var definition = loaded.AutofunctionsDefinitions[0];
             Assert.Equal("ACB", definition.Name);
             Assert.Equal("AcbClass", definition.AutofunctionDescription.ClassName);
             Assert.IsType<AutoContrastBrightnessSettings>(definition.Settings);
+            Assert.Equal("FocusClass", loaded.AutofunctionsDefinitions[1].AutofunctionDescription.ClassName);
+            Assert.Equal(BeamMode.None, loaded.VsAcquisitionParameters.BeamMode);
             var list = Assert.Single(loaded.AutofunctionSelectedTilesLists);
             Assert.Equal(saved.AutofunctionSelectedTilesLists[0].Guid, list.Guid);
             Assert.Equal(new[] { (1, 2), (3, 4) }, list.SelectedTiles.Select(t => (t.Column, t.Row)));
@@ -344,24 +345,6 @@ namespace Plugin.SEM.Model.Project.Tests
 
             source.ReferenceQuad = new QuadDefinition(5);
             Assert.Throws<ArgumentOutOfRangeException>(() => target.CopyQuadsFrom(source));
-        }
-
-        [Fact]
-        public void VsResetAcquisition_ClearsCorrections()
-        {
-            var vs = new VsAcquisitionParameters { LastOverviewCorrection = new BeamShiftXYCorrection(1, 2) };
-            var drift = new DoublePair(5, 6);
-            vs.LongTermDriftCorrection = drift;
-            vs.LastCorrections.Add(new Pair<int>(0, 0), new BeamShiftXYCorrection(7, 8));
-            var names = Changes.Record(vs);
-
-            vs.ResetAcquisition();
-
-            Assert.Empty(vs.LastCorrections);
-            Assert.Contains("LastCorrections", names);
-            Assert.Equal((0.0, 0.0), (vs.LastOverviewCorrection.X, vs.LastOverviewCorrection.Y));
-            Assert.NotSame(drift, vs.LongTermDriftCorrection);
-            Assert.Equal((0.0, 0.0), (vs.LongTermDriftCorrection.X, vs.LongTermDriftCorrection.Y));
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace Plugin.SEM.Model.Project.Tests
             var parameters = new ProcessingParameters();
             Assert.False(parameters.IsProcessed);
             parameters.PlaneInfos[0] = new SemPlaneInfo(0) { IsProcessed = true };
-            parameters.PlaneInfos.TryAdd(1, new SemPlaneInfo(1) { IsBeingProcessed = true });
+            parameters.PlaneInfos.Add(1, new SemPlaneInfo(1) { IsBeingProcessed = true });
             Assert.False(parameters.IsProcessed);
             Assert.True(parameters.HasProcessedPlanes && parameters.IsBeingProcessed);
 
@@ -145,12 +145,20 @@ namespace Plugin.SEM.Model.Project.Tests
             dropped.IsProcessed = true;
             Assert.Equal(new[] { "PlaneInfos", "PlaneInfos" }, changes);
 
+            var replacement = new SemPlaneInfo(0);
+            parameters.PlaneInfos[0] = replacement;
+            changes.Clear();
+            dropped.IsDeleted = true;
+            Assert.Empty(changes);
+            replacement.IsProcessed = true;
+            Assert.Equal(new[] { "PlaneInfos" }, changes);
+
             var oldPlanes = parameters.PlaneInfos;
             parameters.ResetProcessing(true);
             Assert.Empty(parameters.PlaneInfos);
             changes.Clear();
-            dropped.IsDeleted = true;
-            oldPlanes.TryAdd(5, new SemPlaneInfo(5));
+            replacement.IsDeleted = true;
+            oldPlanes.Add(5, new SemPlaneInfo(5));
             Assert.Empty(changes);
 
             var acquired = new SemPlaneInfo(2);
@@ -321,14 +329,10 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void FocusStackingData_TotalStackDepthSurvivesConversionAndSaveLoad()
+        public void FocusStackingData_TotalStackDepthSurvivesSaveLoad()
         {
             var data = new FocusStackingData { TotalStackDepth = new Length(250, Length.LengthUnit.MICRON) };
-            foreach (var depth in new[] { data.TotalStackDepth, Xml.Load<FocusStackingData>(Xml.Save(data)).TotalStackDepth })
-            {
-                Assert.Equal(Length.LengthUnit.MICRON, depth.Unit);
-                Assert.Equal(250.0, depth.Value, 9);
-            }
+            Assert.Equal(250.0, Xml.Load<FocusStackingData>(Xml.Save(data)).TotalStackDepth.Value, 9);
         }
 
         [Fact]

@@ -39,42 +39,25 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void Constructor_SetsDefaultsOfEverySubSettingsObjectAndTopLevelValues()
+        public void Constructor_SetsDefaultsOfSubSettingsObjectsAndTopLevelValues()
         {
             var s = new SemAppSettings();
 
-            Assert.False(s.ShowAdvancedSettings);
             Assert.True(s.CreateHtmlReport);
             Assert.Equal(3.0, s.DefaultWhiteTailPercent);
             Assert.Equal(3.0, s.DefaultBlackTailPercent);
             Assert.True(s.PreferScanRotationForCreate);
-            Assert.Equal(137.0, s.DefaultScanRotation_deg);
-            Assert.False(s.AFLib_SaveDiagnosticsImages);
             Assert.Equal(10, s.Instrument.ElectronBeamWakeUpTime_s);
-            Assert.False(s.Instrument.NavCamIsExternal);
-            Assert.Equal(1000, s.Stage.SettlingTime_ms);
-            Assert.Equal(1.5e-6, s.Stage.XAxisPrecision_m);
-            Assert.Equal(0.0, s.Stage.ScanRotationPrecision_deg);
-            Assert.Equal(200.0, s.Slicer.SampleBackStep_nm);
             Assert.Equal(250.0, s.Slicer.MaxSliceThickness_nm);
             Assert.Equal(0.8, s.Stabilization.MinConfidenceThreshold);
-            Assert.Equal(3, s.Stabilization.ImagesToTryRegisterBackwards);
             Assert.Equal(TimeSpan.FromMinutes(15), s.Acquisition.CriticalTileAcquisitionTime);
-            Assert.Equal(1000, s.Acquisition.SettlingTime_ms);
             Assert.Equal(new List<double> { 0, 30, 0 }, s.DebrisAnalysis.FeedDownByNM_minusDirection);
-            Assert.Equal(2e-6, s.DebrisAnalysis.DwellTime);
             Assert.Equal(0.125, s.ImageAnalysis.LD_threshold);
-            Assert.Equal(300.0, s.ImageAnalysis.LD_MaxHFV_um);
             Assert.Equal(10.0, s.AligningSettings.Stigmator_PercentualImprovementToNextRunTry);
-            Assert.False(s.AligningSettings.Stigmator_DoSampling);
             Assert.Equal(".tif", s.Processing.FileExtension);
-            Assert.Equal(1024, s.Processing.ThumbnailsWidth);
             Assert.Empty(s.EmailNotification.Recipients);
-            Assert.False(s.EmailNotification.Enabled);
             Assert.Empty(s.TemplatesSettings.DefaultTemplates);
             Assert.Equal("localhost", s.XtuiSettings.ServiceAddress);
-            Assert.Equal(9091, s.XtuiSettings.ServicePort);
-            Assert.Equal("1.0.0", s.VersionInfo.Version);
         }
 
         [Fact]

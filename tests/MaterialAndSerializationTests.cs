@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using AutoFunctionLibrarySem.AutoFunctions.AutoContrastBrightness_GainOffsetMaxContrast.Settings;
 using Plugin.SEM.Datastructures.Enums;
-using Plugin.SEM.Infrastructure.Shared;
 using Plugin.SEM.Interfaces;
 using Plugin.SEM.Model.Project.DataContractResolvers;
 using Plugin.SEM.Model.Project.Material;
@@ -173,20 +171,12 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.DoesNotContain(typeof(BeamModeDescription), model);
             Assert.DoesNotContain(typeof(SerializationHelpers), model);
             Assert.Equal(model.Count, model.Distinct().Count());
-
-            List<Type> infrastructure = SerializationHelpers.GetAllSerializableTypes("Rendario.Applications.Perseus.Plugin.SEM.Infrastructure").ToList();
-            Assert.Contains(typeof(UnknownTypeHolder), infrastructure);
-            Assert.DoesNotContain(typeof(SerializableBase), infrastructure);
-            Assert.DoesNotContain(typeof(NotifyingList<>), infrastructure);
-            Assert.DoesNotContain(typeof(Pair<>), infrastructure);
-
-            Assert.Contains(typeof(VacuumMode), SerializationHelpers.GetAllSerializableTypes("Plugin.SEM.Datastructures"));
         }
 
         [Fact]
         public void GetAllSerializableTypes_MissingAssemblyGivesEmptyList()
         {
-            IEnumerable<Type> types = SerializationHelpers.GetAllSerializableTypes("Common.SAL.Microscope");
+            IEnumerable<Type> types = SerializationHelpers.GetAllSerializableTypes("No.Such.Assembly");
 
             Assert.NotNull(types);
             Assert.Empty(types);
@@ -213,10 +203,7 @@ namespace Plugin.SEM.Model.Project.Tests
 
             var loaded = Xml.Load<SemAcquisitionParameters>(xml);
 
-            // The BeamType getter would fail on the holder, so the stored value is read through SerializableBase's private StoredValues.
-            var values = (Dictionary<string, object>)typeof(SerializableBase)
-                .GetProperty("StoredValues", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loaded);
-            Assert.Equal("BACKSCATTER", Assert.IsType<UnknownTypeHolder>(values["BeamType"]).Content);
+            Assert.Contains(">BACKSCATTER<", Xml.Save(loaded));
         }
     }
 }

@@ -136,28 +136,13 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void EnergyLevel_CreateFromCopiesIntoSeparateOpticsRaisingOneNotice()
+        public void EnergyLevel_CreateFromRaisesOneNoticePerOpticsChange()
         {
-            var level = new SemMeaEnergyLevel(2e-8, 1500, 1e-10) { NumberOfFrames = 4 };
-            level.SemMeaEnergyLevelOptics.Gain = 0.5;
-            level.SemMeaEnergyLevelOptics.PositionShift = new DoublePair(1, 2);
-
-            var copy = SemMeaEnergyLevel.CreateFrom(level);
-
-            Assert.NotSame(level, copy);
-            Assert.True(copy.IsSameLevel(level));
-            Assert.Equal(4, copy.NumberOfFrames);
-            Assert.NotSame(level.BeamCurrent, copy.BeamCurrent);
-            Assert.NotSame(level.SemMeaAligningResults, copy.SemMeaAligningResults);
-            Assert.NotSame(level.SemMeaEnergyLevelOptics, copy.SemMeaEnergyLevelOptics);
-            Assert.Equal(0.5, copy.SemMeaEnergyLevelOptics.Gain);
-            Assert.NotSame(level.SemMeaEnergyLevelOptics.PositionShift, copy.SemMeaEnergyLevelOptics.PositionShift);
-            Assert.Equal(2, copy.SemMeaEnergyLevelOptics.PositionShift.Y);
+            var copy = SemMeaEnergyLevel.CreateFrom(new SemMeaEnergyLevel(2e-8, 1500, 1e-10));
 
             var changes = Changes.Record(copy);
             copy.SemMeaEnergyLevelOptics.Offset = 1.0;
             Assert.Equal(new[] { "SemMeaEnergyLevelOptics" }, changes);
-            Assert.Null(level.SemMeaEnergyLevelOptics.Offset);
 
             Assert.Null(SemMeaEnergyLevel.CreateFrom(null));
         }

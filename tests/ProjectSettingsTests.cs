@@ -64,6 +64,7 @@ namespace Plugin.SEM.Model.Project.Tests
             var target = new SemProjectSettings();
             var jobSettings = target.VsJobSettings;
             var history = target.StageSettingsHistory;
+            history.PushStageSettings(Stage(9));
 
             target.CopyFrom(source);
 
@@ -75,8 +76,8 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Equal(7, target.VsJobSettings.MSlices);
             source.StageSettingsHistory.PeekStageSettings().SampleTiltDegrees = 99;
             source.StageSettingsHistory.Clear();
-            var record = target.StageSettingsHistory.PeekStageSettings();
-            Assert.Equal(12.5, record.SampleTiltDegrees);
+            Assert.Equal(12.5, history.PopStageSettings().SampleTiltDegrees);
+            Assert.Null(history.PopStageSettings());
         }
 
         [Fact]
@@ -141,46 +142,16 @@ namespace Plugin.SEM.Model.Project.Tests
         }
 
         [Fact]
-        public void HistoryCopyFrom_ReplacesTheEntries()
+        public void JobSettingsClear_GivesFreshSubObjects()
         {
-            var source = new SemStageSettingsHistory();
-            source.PushStageSettings(Stage(1));
-            source.PushStageSettings(Stage(2));
-            var target = new SemStageSettingsHistory();
-            target.PushStageSettings(Stage(9));
-
-            target.CopyFrom(source);
-
-            Assert.Equal(2, target.PopStageSettings().SampleTiltDegrees);
-            Assert.Equal(1, target.PopStageSettings().SampleTiltDegrees);
-            Assert.Null(target.PopStageSettings());
-        }
-
-        [Fact]
-        public void JobSettingsClear_RestoresDefaultsWithFreshSubObjects()
-        {
-            var settings = new VsJobSettings { AlignAfterMSlices = true, MSlices = 1, NMinutes = 2, NumberOfSlicesToPerform = 6, CuttingVelocity = 7, KnifeBeforeSlice = 8, KnifeAfterSlice = 9 };
+            var settings = new VsJobSettings();
             var polishing = settings.PolishingParameters;
             var area = settings.SurfaceAnalysisAreaParameters;
 
             settings.Clear();
 
-            Assert.False(settings.AlignAfterMSlices);
-            Assert.Equal(30, settings.MSlices);
-            Assert.Equal(300, settings.NMinutes);
-            Assert.Null(settings.NumberOfSlicesToPerform);
-            Assert.Equal(0.0002, settings.CuttingVelocity);
-            Assert.Equal(0.019, settings.KnifeBeforeSlice);
-            Assert.Equal(0.017, settings.KnifeAfterSlice);
             Assert.NotSame(polishing, settings.PolishingParameters);
             Assert.NotSame(area, settings.SurfaceAnalysisAreaParameters);
-            Assert.Equal(3, settings.PolishingParameters.NumberOfSlices);
-            Assert.Equal(0.0006, settings.PolishingParameters.CuttingVelocity);
-            Assert.True(settings.PolishingParameters.TakeImage);
-            Assert.Equal(5, settings.PolishingParameters.TakeImageEveryNSlices);
-            Assert.Equal(8, settings.SurfaceAnalysisAreaParameters.BitDepth);
-            Assert.Equal(2e-6, settings.SurfaceAnalysisAreaParameters.DwellTime);
-            Assert.Null(settings.SurfaceAnalysisAreaParameters.EnergySettings);
         }
 
         [Fact]

@@ -7,7 +7,8 @@ namespace Plugin.SEM.Infrastructure.Shared
 {
     /// <summary>
     /// A thread-safe dictionary whose CollectionChanged carries the values: NewItems on add,
-    /// OldItems on remove, both on replace, and Reset on clear.
+    /// OldItems on remove, and Reset on clear. An overwrite through the indexer is raised as a
+    /// Remove of the old value followed by an Add of the new one.
     /// </summary>
     public class ValueNotifyingConcurrentDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged
     {
@@ -28,9 +29,12 @@ namespace Plugin.SEM.Infrastructure.Shared
                     replaced = true;
                     return value;
                 });
-                OnCollectionChanged(replaced
-                    ? new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, (object)value, old)
-                    : new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)value));
+                if (replaced)
+                {
+                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)old));
+                }
+
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)value));
             }
         }
 
@@ -42,23 +46,14 @@ namespace Plugin.SEM.Infrastructure.Shared
 
         public bool IsReadOnly => false;
 
-        public bool TryAdd(TKey key, TValue value)
+        public void Add(TKey key, TValue value)
         {
             if (!items.TryAdd(key, value))
             {
-                return false;
+                throw new System.ArgumentException("An item with the same key has already been added.", nameof(key));
             }
 
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)value));
-            return true;
-        }
-
-        public void Add(TKey key, TValue value)
-        {
-            if (!TryAdd(key, value))
-            {
-                throw new System.ArgumentException("An item with the same key has already been added.", nameof(key));
-            }
         }
 
         public void Add(KeyValuePair<TKey, TValue> item) => Add(item.Key, item.Value);

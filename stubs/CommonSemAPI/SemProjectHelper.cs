@@ -1,5 +1,5 @@
-// Stand-in for the host application's CommonSemAPI (the open project and its tile layers),
-// written for this build.
+// Stand-in for the host application's CommonSemAPI (the open project and its tile layers) and
+// its tile layer type (TileLayer in Maps.Plugins.Interfaces.Implementation), written for this build.
 using System;
 using System.Collections.Concurrent;
 using Maps.Plugins.Interfaces.Implementation;

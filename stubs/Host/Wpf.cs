@@ -1,6 +1,5 @@
 // Stand-in for the WPF types System.Windows.Point and System.Windows.Media.Media3D.Matrix3D;
 // WPF is not rebuilt here, these are plain values that load and save.
-using System;
 using System.Linq;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,5 @@
-// Stand-in for the host application's scanning layer types (Rendario.Applications.SAL) and
-// metadata (Rendario.Common.Metadata), written for this build.
+// Stand-in for the host application's scanning layer types (Rendario.Applications.SAL), written
+// for this build.
 using System.Runtime.Serialization;
 
 namespace Rendario.Applications.SAL
@@ -27,6 +27,7 @@ namespace Rendario.Applications.SAL
 
     public enum BeamMode
     {
+        None
     }
 
     /// <summary>
@@ -43,15 +44,5 @@ namespace Rendario.Applications.SAL
     [DataContract]
     public class ImageResolution
     {
-    }
-}
-
-namespace Rendario.Common.Metadata
-{
-    public enum BeamType
-    {
-        Electron,
-        BACKSCATTER,
-        SECONDARYELECTRONS
     }
 }
