@@ -10,18 +10,18 @@ namespace Plugin.SEM.Infrastructure.Shared
     /// </summary>
     public class UnknownTypeHolder : IXmlSerializable
     {
-        public string Content { get; private set; }
+        private string content;
 
         public XmlSchema GetSchema() => null;
 
         public void ReadXml(XmlReader reader)
         {
-            Content = reader.ReadInnerXml();
+            content = reader.ReadInnerXml();
         }
 
         public void WriteXml(XmlWriter writer)
         {
-            writer.WriteRaw(Content ?? string.Empty);
+            writer.WriteRaw(content ?? string.Empty);
         }
     }
 }
