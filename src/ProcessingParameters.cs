@@ -275,9 +275,13 @@ namespace Plugin.SEM.Model.Project
 				ImageNormalizationClipping = other.ImageNormalizationClipping;
 				Blending = other.Blending;
 				PreferLessExposedPixels = other.PreferLessExposedPixels;
- 				// The dictionary is shared by reference with the other object, and no handler is
- 				// attached to it here.
+				// The dictionary is shared by reference with the other object; the handlers move
+				// from the dropped dictionary to it.
+				PlaneInfos.CollectionChanged -= PlaneInfos_CollectionChanged;
+				Unregister( PlaneInfos.Values.ToList() );
  				PlaneInfos = other.PlaneInfos;
+				PlaneInfos.CollectionChanged += PlaneInfos_CollectionChanged;
+				Register( PlaneInfos.Values.ToList() );
 				Registration = other.Registration;
 				Denoising = other.Denoising;
 				DenoisingMedianStrength = other.DenoisingMedianStrength;

@@ -52,6 +52,8 @@ namespace Plugin.SEM.Model.Project
 
         private void AttachEvents()
         {
+            // Clear may have hooked this instance already, so it is unhooked first.
+            ((INotifyPropertyChanged)VsJobSettings).PropertyChanged -= VsJobSettings_PropertyChanged;
             ((INotifyPropertyChanged)VsJobSettings).PropertyChanged += VsJobSettings_PropertyChanged;
         }
 
@@ -71,7 +73,12 @@ namespace Plugin.SEM.Model.Project
             JobTime = TimeSpan.Zero;
             JobType = default(JobType);
             VersionInfo = new VersionInfo(1, 0, 0); // start the version at 1.0.0
+            if (VsJobSettings != null)
+            {
+                ((INotifyPropertyChanged)VsJobSettings).PropertyChanged -= VsJobSettings_PropertyChanged;
+            }
             VsJobSettings = new VsJobSettings();
+            AttachEvents();
             StageToMechanicalMatrix = Matrix3D.Identity;
             SampleTiltDegrees = 0.0;
             StageSettingsHistory = new SemStageSettingsHistory();

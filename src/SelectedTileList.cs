@@ -88,8 +88,11 @@ namespace Plugin.SEM.Model.Project
 		{
 			Guid = other.Guid;
 			Name = other.Name;
-			// Tiles are appended to the current ones rather than replacing them, so any existing
-			// tiles are kept. Duplicates are not filtered out.
+			// The current tiles are replaced by the source's.
+			lock (LockObject)
+			{
+				SelectedTilesList.Clear();
+			}
 			foreach (TileCoord coord in other.SelectedTiles)
 			{
 				Add(coord.Column, coord.Row);

@@ -120,8 +120,8 @@ namespace Plugin.SEM.Model.Project
         double ISemAcquisitionParametersNoExtDep.DwellTime
         {
             // The raw value is taken as seconds, because the setter builds the Dwell in
-            // TimeUnit.Seconds. A null DwellTime, which Clear sets, makes this getter throw.
-            get => ((UnitBase<TimeUnit, Dwell>)DwellTime).RawValue;
+            // TimeUnit.Seconds. A null DwellTime, which Clear sets, reads as 0.
+            get => ((UnitBase<TimeUnit, Dwell>)DwellTime)?.RawValue ?? 0;
             set => DwellTime = new Dwell(value, TimeUnit.Seconds);
         }
 
@@ -207,9 +207,11 @@ namespace Plugin.SEM.Model.Project
             FocusSettings?.Clear();
             ((ISemMeaSettingsNoExtDep)MeaSettings)?.Clear();
             (VsAcquisitionParameters as IVsAcquisitionParametersNoExtDep)?.Clear();
+            UnregisterAfEvents(AutofunctionsDefinitions?.ToSafeList());
             AutofunctionsDefinitions?.Clear();
             ReducedAreaParameters?.Clear();
             ProcessingParameters?.Clear();
+            UnregisterAfEvents(AutofunctionSelectedTilesLists?.ToSafeList());
             AutofunctionSelectedTilesLists?.Clear();
         }
 
@@ -309,8 +311,8 @@ namespace Plugin.SEM.Model.Project
         }
 
         /// <summary>
-        /// On Reset only NewItems is registered, and for a clear that is normally null. Handlers on
-        /// the removed items are then left attached, so those items can still raise events here.
+        /// On Reset only NewItems is registered, and for a clear that is normally null, so the
+        /// handlers on the items are removed before the lists are cleared.
         /// </summary>
         private void RegisterOrUnregisterEvents(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
@@ -452,6 +454,7 @@ namespace Plugin.SEM.Model.Project
                 // The definitions are cleared and refilled with new copies, so the two instances
                 // never share an item. Each Add raises a collection event, which re-raises
                 // AutofunctionsDefinitions and hooks the new item.
+                UnregisterAfEvents(AutofunctionsDefinitions.ToSafeList());
                 AutofunctionsDefinitions.Clear();
                 foreach (IAutofunctionDefinition autofunction in acquisitionParametersOther.AutofunctionsDefinitions)
                 {
@@ -464,6 +467,7 @@ namespace Plugin.SEM.Model.Project
                 ReducedAreaParameters.CopyFrom(acquisitionParametersOther.ReducedAreaParameters);
                 FocusSettings.CopyFrom(acquisitionParametersOther.FocusSettings);
                 // Cleared and refilled with new copies, like the definitions above.
+                UnregisterAfEvents(AutofunctionSelectedTilesLists.ToSafeList());
                 AutofunctionSelectedTilesLists.Clear();
                 foreach (var old in acquisitionParametersOther.AutofunctionSelectedTilesLists)
                 {

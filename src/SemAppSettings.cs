@@ -134,6 +134,9 @@ namespace Plugin.SEM.Model.Project
             {
                 case NotifyCollectionChangedAction.Add:
                 case NotifyCollectionChangedAction.Replace:
+                    // A replaced item is unhooked like a removed one.
+                    foreach (var item in e.OldItems ?? new object[0])
+                        (item as SemAcquisitionParameters).PropertyChanged -= Settings_PropertyChanged;
                     foreach (var item in e.NewItems)
                         (item as SemAcquisitionParameters).PropertyChanged += Settings_PropertyChanged;
                     break;

@@ -216,10 +216,10 @@ namespace Plugin.SEM.Model.Project
             StartingEnergy = semMeaSettings.StartingEnergy;
             NumberOfEnergyLevels = semMeaSettings.NumberOfEnergyLevels;
             OpticalSpacing = semMeaSettings.OpticalSpacing;
-            // Set after the rebuilds that StartingEnergy triggers, because that setter resets the
-            // index.
-            ReferenceEnergyIndex = semMeaSettings.ReferenceEnergyIndex;
             Material = semMeaSettings.Material;
+            // Set after the rebuilds that StartingEnergy and Material trigger, because a rebuild
+            // can reset the index.
+            ReferenceEnergyIndex = semMeaSettings.ReferenceEnergyIndex;
             ReferenceNumberOfFrames = semMeaSettings.ReferenceNumberOfFrames;
             UseNumberOfFrames = semMeaSettings.UseNumberOfFrames;
 

@@ -379,7 +379,7 @@ namespace Plugin.SEM.Model.Project
 
             // Last energy must never be deactivated. 
             // Tiling does not work with selected energies at all
-            if (actUsedEnergies.Length == 1 && value == false) return;
+            if (value == false && !actUsedEnergies.Where((used, i) => used && i != index).Any()) return;
 
             actUsedEnergies[index] = value;
 

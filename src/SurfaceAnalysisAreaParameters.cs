@@ -171,13 +171,15 @@ namespace Plugin.SEM.Model.Project {
 				HighVoltage = other.HighVoltage;
 				BeamCurrent = other.BeamCurrent;
 
-				// When other has no energy settings, the current EnergySettings are left as they
-				// were rather than set to null, so a copy can keep stale settings.
+				// When other has no energy settings, this one has none either.
 				if (other.EnergySettings is not null) {
 					// A new instance is filled from other, so the two objects never share the same
 					// energy settings and later edits to one do not reach the other.
 					EnergySettings = new SemMeaEnergyLevelSettingParameters();
 					EnergySettings.CopyFrom(other.EnergySettings);
+				}
+				else {
+					EnergySettings = default;
 				}
 				PixelSize_NM = other.PixelSize_NM;
 				AreaGuid = other.AreaGuid;

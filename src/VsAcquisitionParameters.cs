@@ -184,9 +184,9 @@ namespace Plugin.SEM.Model.Project
           ( ( QuadDefinition )quad ).Clear();
         }
 
-        // Keeps at least the first quad enabled after all quads are reset.
+        // The first quad is the reference again, and the setter keeps it enabled.
         if( this.Quads.Count > 0 )
-          this.Quads.First().Enabled = true;
+          this.ReferenceQuad = this.Quads.First();
       }
     }
 

@@ -148,7 +148,22 @@ namespace Plugin.SEM.Model.Project
         public IPolishingParameters PolishingParameters
         {
             get { return Get(nameof(PolishingParameters)); }
-            set { Set(value, nameof(PolishingParameters)); }
+            set
+            {
+                // Like SurfaceAnalysisAreaParameters: the outgoing instance is unhooked and the
+                // stored one hooked.
+                var old = PolishingParameters;
+                if (old != null)
+                {
+                    old.PropertyChanged -= settings_PropertyChanged;
+                }
+                Set(value, nameof(PolishingParameters));
+                old = PolishingParameters;
+                if (old != null)
+                {
+                    old.PropertyChanged += settings_PropertyChanged;
+                }
+            }
         }
         
         /// <inheritdoc />
@@ -221,9 +236,10 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         private void AttachEvents()
         {
+            // The setters may have hooked these instances already, so each is unhooked first and
+            // is never hooked twice.
+            PolishingParameters.PropertyChanged -= settings_PropertyChanged;
             PolishingParameters.PropertyChanged += settings_PropertyChanged;
-            // The setter may have hooked this instance already, so it is unhooked first and is
-            // never hooked twice.
             SurfaceAnalysisAreaParameters.PropertyChanged -= SurfaceAnalysisAreaParameters_PropertyChanged;
             SurfaceAnalysisAreaParameters.PropertyChanged += SurfaceAnalysisAreaParameters_PropertyChanged;
         }

@@ -66,6 +66,8 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Same(material, parameters.MeaSettings.Material);
             // MeaSettings.Clear ran after the material was set, so the energy follows it.
             Assert.Equal(material.GetLandingEnergy(material.DefaultFirstSliceDepth), parameters.MeaSettings.StartingEnergy);
+            // No dwell time is set yet, which the plain interface reads as 0 s.
+            Assert.Equal(0, ((ISemAcquisitionParametersNoExtDep)parameters).DwellTime);
         }
 
         [Fact]
@@ -314,6 +316,10 @@ namespace Plugin.SEM.Model.Project.Tests
 
             vs.ReferenceQuad = vs.Quads[2];
             Assert.True(vs.Quads[2].Enabled);
+
+            vs.Clear();
+            Assert.True(vs.ReferenceQuad.Enabled);
+            Assert.Equal(new[] { true, false, false, false }, vs.Quads.Select(q => q.Enabled));
         }
 
         [Fact]

@@ -277,7 +277,7 @@ namespace Plugin.SEM.Model.Project.Tests
             var copyChanges = Changes.Record(copy);
             copy.CopyFrom(list);
             Assert.Equal((list.Guid, "list"), (copy.Guid, copy.Name));
-            Assert.Equal(new[] { (7, 8), (1, 2), (3, 4), (5, 6) }, Coords(copy));
+            Assert.Equal(new[] { (1, 2), (3, 4), (5, 6) }, Coords(copy));
             Assert.Equal("SelectedTiles", copyChanges.Last());
 
             list.ClearTiles();
@@ -350,6 +350,10 @@ namespace Plugin.SEM.Model.Project.Tests
                 service.Raise();
                 Assert.True(settings.FocalPlaneAvailable);
                 Assert.Equal(new[] { "FocalPlaneAvailable" }, changes);
+
+                var loadedChanges = Changes.Record(Xml.Load<FocusSettings>(Xml.Save(settings)));
+                service.Raise();
+                Assert.Equal(new[] { "FocalPlaneAvailable" }, loadedChanges);
             }
             finally
             {

@@ -98,6 +98,10 @@ namespace Plugin.SEM.Model.Project.Tests
                 // Files load in descending name order, so B wins the ID and no default is added.
                 Assert.Equal(new[] { "from C", "from B" },
                     MaterialManager.Get.GetAvailableMaterials().Select(m => m.Name));
+
+                // The first access, as Get makes it, logs the collision and keeps the materials.
+                var first = (MaterialManager)Activator.CreateInstance(typeof(MaterialManager), nonPublic: true);
+                Assert.Equal(new[] { "from C", "from B" }, first.GetAvailableMaterials().Select(m => m.Name));
             }
             finally
             {

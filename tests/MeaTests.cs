@@ -181,6 +181,8 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Equal(0, settings.UsedEnergiesReferenceEnergyIndex);
             settings.SetMeaEnergyUseFlag(1, false);
             Assert.Equal(-1, settings.UsedEnergiesReferenceEnergyIndex);
+            settings.SetMeaEnergyUseFlag(2, false);
+            Assert.Equal(new[] { false, false, true }, settings.UsedEnergyPositions);
 
             settings.NumberOfEnergyLevels = 4;
             Assert.Equal(new[] { true, true, true, true }, settings.UsedEnergyPositions);

@@ -177,6 +177,9 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Equal(15000, area.HighVoltage);
             Assert.NotSame(source.SurfaceAnalysisAreaParameters.EnergySettings, area.EnergySettings);
             Assert.Equal(1.5, area.EnergySettings.Gain);
+
+            target.CopyFrom(new VsJobSettings());
+            Assert.Null(area.EnergySettings);
         }
 
         [Fact]
@@ -196,6 +199,14 @@ namespace Plugin.SEM.Model.Project.Tests
             Assert.Empty(changes);
             replacement.BitDepth = 16;
             Assert.Equal(new[] { "SurfaceAnalysisAreaParameters" }, changes);
+
+            var oldPolishing = settings.PolishingParameters;
+            settings.Clear();
+            changes.Clear();
+            oldPolishing.NumberOfSlices = 5;
+            Assert.Empty(changes);
+            settings.PolishingParameters.NumberOfSlices = 6;
+            Assert.Equal(new[] { "PolishingParameters" }, changes);
         }
     }
 }

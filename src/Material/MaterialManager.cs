@@ -14,7 +14,7 @@ namespace Plugin.SEM.Model.Project.Material
 {
     /// <summary>
     /// Process-wide singleton reached through Get. The constructor loads the catalogue, so the
-    /// first access does file I/O and can throw when two files share an ID.
+    /// first access does file I/O; files that share an ID are logged there, not thrown.
     /// </summary>
     public sealed class MaterialManager : IMaterialManager
     {
@@ -29,7 +29,15 @@ namespace Plugin.SEM.Model.Project.Material
         /// </summary>
         private MaterialManager()
         {
-            RealodMaterials();
+            // A throw here would stay cached by the Lazy and leave the catalogue unreachable.
+            try
+            {
+                RealodMaterials();
+            }
+            catch (InvalidOperationException ex)
+            {
+                Log.Error(this, ex.Message);
+            }
         }
 
         /// <summary>

@@ -147,8 +147,13 @@ namespace Plugin.SEM.Model.Project.TilesetSettings
         internal void OnDeserialized(StreamingContext context)
         {
             // Deserialization can replace the nested objects without passing through the property
-            // setters, so handlers are attached again once the graph is complete.
+            // setters, so handlers are attached again once the graph is complete. It runs no
+            // constructor either, so the reference-plane service is subscribed here as well.
             AttachEvents();
+            if (focalReferencePlaneService != null)
+            {
+                focalReferencePlaneService.IsReferencePlaneSetChanged += FocalReferencePlaneService_IsReferencePlaneSetChanged;
+            }
         }
 
         /// <summary>
