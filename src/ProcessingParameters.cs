@@ -57,7 +57,7 @@ namespace Plugin.SEM.Model.Project
 
 		public RegistrationTransformations RegistrationTransformType
 		{
-			get { return (RegistrationTransformations)Get( "RegistrationTransformType" );}
+			get { return Get( "RegistrationTransformType" );}
 			set { Set( value ); }
 		}
 

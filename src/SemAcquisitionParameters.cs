@@ -155,7 +155,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public VacuumMode TemplateVacuumMode
         {
-            get => (VacuumMode)Get(nameof(TemplateVacuumMode));
+            get => Get(nameof(TemplateVacuumMode));
             set
             {
                 // The branch casts MeaSettings without a null check, so a changed vacuum mode

@@ -27,7 +27,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double XAxisPrecision_m
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -36,7 +36,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double YAxisPrecision_m
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -45,7 +45,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double ZAxisPrecision_m
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -55,7 +55,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double RPrecision_deg
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -64,7 +64,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double ScanRotationPrecision_deg
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -73,7 +73,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double ATPrecision_deg
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -82,7 +82,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double BTPrecision_deg
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -91,7 +91,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public int SettlingTime_ms
         {
-            get => (int) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -139,7 +139,7 @@ namespace Plugin.SEM.Model.Project
         {
             // The setter is private, so callers edit the entries of this dictionary but cannot
             // replace the dictionary itself.
-            get => (NotifyingDictionary<VacuumMode, Guid>) Get();
+            get => Get();
             private set => Set(value);
         }
 
@@ -201,12 +201,12 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public string ApproachWorkflowName
         {
-            get => (string) Get();
+            get => Get();
             set => Set(value);
         }
         public int ApproachWorkflowPage
         {
-            get => (int) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -216,13 +216,13 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public string ServiceAddress
         {
-            get => (string) Get();
+            get => Get();
             set => Set(value);
         }
 
         public int ServicePort
         {
-            get => (int) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -263,7 +263,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public int NumberOfSlices
         {
-            get => (int) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -272,7 +272,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double SliceThickness
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -281,7 +281,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public double CuttingVelocity
         {
-            get => (double) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -290,7 +290,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public bool TakeImage
         {
-            get => (bool) Get();
+            get => Get();
             set => Set(value);
         }
 
@@ -299,7 +299,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public int TakeImageEveryNSlices
         {
-            get => (int) Get();
+            get => Get();
             set => Set(value);
         }
 

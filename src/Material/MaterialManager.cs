@@ -147,7 +147,7 @@ namespace Plugin.SEM.Model.Project.Material
         {
             // Only AZDensityCurve has a writer. Any other Type value falls through to the
             // ArgumentException.
-            switch ((MaterialType)material.Type)
+            switch (material.Type)
             {
                 case MaterialType.AZDensityCurve:
                     return WriteAZDensityCurveMaterialToXML(elementName, (IMaterialAZDensityCurve)material);
