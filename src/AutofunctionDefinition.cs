@@ -78,12 +78,9 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public bool IsTheSame(IAutofunctionDefinitionNoExtDep otherAfDefinition)
         {
-            bool same = true;
-            same &= AutofunctionDescription.ClassName == otherAfDefinition.AutofunctionDescription.ClassName &&
-                    AutofunctionDescription.Name == otherAfDefinition.AutofunctionDescription.Name &&
-                    AutofunctionDescription.Type == otherAfDefinition.AutofunctionDescription.Type;
-
-            return same;
+            return AutofunctionDescription.ClassName == otherAfDefinition.AutofunctionDescription.ClassName &&
+                   AutofunctionDescription.Name == otherAfDefinition.AutofunctionDescription.Name &&
+                   AutofunctionDescription.Type == otherAfDefinition.AutofunctionDescription.Type;
         }
 
         public bool IsTheSame(IAutofunctionDefinition otherAfDefinition)

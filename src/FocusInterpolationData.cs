@@ -77,13 +77,11 @@ namespace Plugin.SEM.Model.Project
         // === METHODS ===
         public void CopyFrom(IFocusInterpolationData other)
         {
-            // **CRITICAL**: Set to null explicitly when other is null
-            // This ensures null values are properly copied, not ignored
-            StageLocation1 = other.StageLocation1 ?? null;
             // A null position on the source is copied as null, so a cleared position is not left
             // at its old value.
-            StageLocation2 = other.StageLocation2 ?? null;
-            StageLocation3 = other.StageLocation3 ?? null;
+            StageLocation1 = other.StageLocation1;
+            StageLocation2 = other.StageLocation2;
+            StageLocation3 = other.StageLocation3;
             WorkingDistance1 = other.WorkingDistance1;
             WorkingDistance2 = other.WorkingDistance2;
             WorkingDistance3 = other.WorkingDistance3;

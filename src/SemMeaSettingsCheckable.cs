@@ -230,10 +230,8 @@ namespace Plugin.SEM.Model.Project
                 // Zip stops at the shorter sequence, so levels without a flag are dropped.
                 // GetCorrectUsedEnergiesArray normally resizes the flags to the level count first.
                 // A new list is returned so callers cannot alter the flag arrays through it.
-                var usedEnergyLevels = MeaSettings.EnergyLevels.Zip(UsedEnergyPositions, (level, flag) => new { level, flag }).Where(x => x.flag).Select(x => x.level).ToList();
                 // We must be sure not to sent this backwards to the Settings.
-
-                return usedEnergyLevels;
+                return MeaSettings.EnergyLevels.Zip(UsedEnergyPositions, (level, flag) => new { level, flag }).Where(x => x.flag).Select(x => x.level).ToList();
             }
         }
 
@@ -405,8 +403,7 @@ namespace Plugin.SEM.Model.Project
             var otherSettings = GetOtherTilesetParameters(other);
             // Following another layer starts with all of its levels selected. Its own selection is
             // not copied. otherSettings must resolve, otherwise this line throws.
-            var copyOfFlags = CreateAndInitializeArray(otherSettings.MeaSettings.NumberOfEnergyLevels, true);
-            OtherUsedEnergies = copyOfFlags;
+            OtherUsedEnergies = CreateAndInitializeArray(otherSettings.MeaSettings.NumberOfEnergyLevels, true);
 
             // This is the last thing we should do. It changes the behavior of the UI. 
             ReferencedTileLayerGuid = other;
@@ -446,8 +443,7 @@ namespace Plugin.SEM.Model.Project
             // project's current state.
             var helper = SemProjectHelperAccess.Get();
             var layer = helper.FindTilelayer(guid);
-            var parameters = helper.GetTilesetParameters(layer);
-            return parameters;
+            return helper.GetTilesetParameters(layer);
         }
 
         #region IEditableObjectSupport

@@ -99,9 +99,7 @@ namespace Plugin.SEM.Model.Project
     #region Overrides of Object
     public override string ToString()
     {
-      string bound = "bound";
-      string reset = "reset";
-      return string.Format("{0} = {1}, {2}", this.PlaneIndex, this.Status, this.IsBoundToNext ? bound : reset);
+      return string.Format("{0} = {1}, {2}", this.PlaneIndex, this.Status, this.IsBoundToNext ? "bound" : "reset");
     }
     #endregion
   }

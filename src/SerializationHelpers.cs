@@ -28,14 +28,13 @@ namespace Plugin.SEM.Model.Project
             try
             {
                 var currentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                var pluginDir = Path.Combine(currentDirectory, assemblyName);
                 // The assembly is looked up as "<assemblyName>.dll" beside the executing assembly,
                 // not through the probing path.
-                var dir = pluginDir + ".dll";
+                var assemblyPath = Path.Combine(currentDirectory, assemblyName) + ".dll";
 
                 // Abstract, non-public, generic and compiler-generated anonymous types are skipped
                 // because none can be created by name on reload.
-                foreach (Type type in Assembly.LoadFrom(dir).GetLoadableTypes().Where(
+                foreach (Type type in Assembly.LoadFrom(assemblyPath).GetLoadableTypes().Where(
                                                         x => !x.IsAbstract && x.IsPublic && !x.Name.Contains("AnonymousType")
                                                                              && !x.IsGenericType))
                 {

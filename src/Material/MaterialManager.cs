@@ -234,7 +234,7 @@ namespace Plugin.SEM.Model.Project.Material
         {
             // Invariant culture makes "1.29" parse as 1.29 on any machine. A missing element
             // throws NullReferenceException at .Value.
-            using (var switcher = CultureBlock.UseInvariantCulture())
+            using (CultureBlock.UseInvariantCulture())
             {
                 ReadGeneralMaterialFromXML(xElement, out string id, out string name, out double defaultFirstSliceDepth, out double defaultLastSliceDepth, out double defaultSliceThickness, out double minimumSliceDepth, out double maximumSliceDepth, out double minimumSliceThickness);
                 double A = double.Parse(xElement.Element("A").Value);
@@ -257,7 +257,7 @@ namespace Plugin.SEM.Model.Project.Material
             iD = xElement.Element("ID").Value;
             name = xElement.Element("Name").Value;
 
-            using (var switcher = CultureBlock.UseInvariantCulture())
+            using (CultureBlock.UseInvariantCulture())
             {
                 defaultFirstSliceDepth = double.Parse(xElement.Element("DefaultFirstSliceDepth").Value);
                 defaultLastSliceDepth = double.Parse(xElement.Element("DefaultLastSliceDepth").Value);
