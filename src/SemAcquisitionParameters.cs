@@ -207,11 +207,11 @@ namespace Plugin.SEM.Model.Project
             FocusSettings?.Clear();
             ((ISemMeaSettingsNoExtDep)MeaSettings)?.Clear();
             (VsAcquisitionParameters as IVsAcquisitionParametersNoExtDep)?.Clear();
-            UnregisterAfEvents(AutofunctionsDefinitions?.ToSafeList());
+            UnregisterEvents(AutofunctionsDefinitions?.ToSafeList());
             AutofunctionsDefinitions?.Clear();
             ReducedAreaParameters?.Clear();
             ProcessingParameters?.Clear();
-            UnregisterAfEvents(AutofunctionSelectedTilesLists?.ToSafeList());
+            UnregisterEvents(AutofunctionSelectedTilesLists?.ToSafeList());
             AutofunctionSelectedTilesLists?.Clear();
         }
 
@@ -323,12 +323,12 @@ namespace Plugin.SEM.Model.Project
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
-                    UnregisterAfEvents(e.OldItems);
+                    UnregisterEvents(e.OldItems);
                     RegisterEvents(e.NewItems);
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
-                    UnregisterAfEvents(e.OldItems);
+                    UnregisterEvents(e.OldItems);
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
@@ -351,7 +351,7 @@ namespace Plugin.SEM.Model.Project
             }
         }
 
-        private void UnregisterAfEvents(System.Collections.IList items)
+        private void UnregisterEvents(System.Collections.IList items)
         {
             if (items != null)
             {
@@ -454,7 +454,7 @@ namespace Plugin.SEM.Model.Project
                 // The definitions are cleared and refilled with new copies, so the two instances
                 // never share an item. Each Add raises a collection event, which re-raises
                 // AutofunctionsDefinitions and hooks the new item.
-                UnregisterAfEvents(AutofunctionsDefinitions.ToSafeList());
+                UnregisterEvents(AutofunctionsDefinitions.ToSafeList());
                 AutofunctionsDefinitions.Clear();
                 foreach (IAutofunctionDefinition autofunction in acquisitionParametersOther.AutofunctionsDefinitions)
                 {
@@ -467,7 +467,7 @@ namespace Plugin.SEM.Model.Project
                 ReducedAreaParameters.CopyFrom(acquisitionParametersOther.ReducedAreaParameters);
                 FocusSettings.CopyFrom(acquisitionParametersOther.FocusSettings);
                 // Cleared and refilled with new copies, like the definitions above.
-                UnregisterAfEvents(AutofunctionSelectedTilesLists.ToSafeList());
+                UnregisterEvents(AutofunctionSelectedTilesLists.ToSafeList());
                 AutofunctionSelectedTilesLists.Clear();
                 foreach (var old in acquisitionParametersOther.AutofunctionSelectedTilesLists)
                 {

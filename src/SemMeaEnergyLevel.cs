@@ -142,8 +142,8 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         public static SemMeaEnergyLevel CreateFrom(ISemMeaEnergyLevel semEnergyLevel)
         {
-            var obj = semEnergyLevel as SemMeaEnergyLevel;
-            if (obj == null)
+            var source = semEnergyLevel as SemMeaEnergyLevel;
+            if (source == null)
             {
                 return null;
             }
@@ -151,22 +151,22 @@ namespace Plugin.SEM.Model.Project
             // The private constructor already subscribes to its own optics object.
             var newEnergyLevel = new SemMeaEnergyLevel()
             {
-                BeamCurrent = obj.BeamCurrent == null
+                BeamCurrent = source.BeamCurrent == null
                     ? null
-                    : new Ampere(obj.BeamCurrent.RawValue, AmpereUnit.Ampere),
-                BeamHighVoltage = obj.BeamHighVoltage == null
+                    : new Ampere(source.BeamCurrent.RawValue, AmpereUnit.Ampere),
+                BeamHighVoltage = source.BeamHighVoltage == null
                     ? null
-                    : new Volt(obj.BeamHighVoltage.RawValue, VoltUnit.Volts),
-                Depth = obj.Depth == null
+                    : new Volt(source.BeamHighVoltage.RawValue, VoltUnit.Volts),
+                Depth = source.Depth == null
                     ? null
-                    : new Length(obj.Depth.RawValue, LinearUnit.Meters)
+                    : new Length(source.Depth.RawValue, LinearUnit.Meters)
             };
 
             // Copies into the optics object created by Init rather than sharing the source
             // instance. A null source optics leaves the new optics empty.
-            newEnergyLevel.SemMeaEnergyLevelOptics.CopyFrom(obj.SemMeaEnergyLevelOptics);
-            newEnergyLevel.SemMeaAligningResults = new Dictionary<AutoFunctionInfo, AutofunctionResult>(obj.SemMeaAligningResults);
-            newEnergyLevel.NumberOfFrames = obj.NumberOfFrames;
+            newEnergyLevel.SemMeaEnergyLevelOptics.CopyFrom(source.SemMeaEnergyLevelOptics);
+            newEnergyLevel.SemMeaAligningResults = new Dictionary<AutoFunctionInfo, AutofunctionResult>(source.SemMeaAligningResults);
+            newEnergyLevel.NumberOfFrames = source.NumberOfFrames;
             return newEnergyLevel;
         }
 

@@ -225,14 +225,14 @@ namespace Plugin.SEM.Model.Project
 
             if (semMeaSettings.EnergyLevels != null)
             {
-                var temp = new List<ISemMeaEnergyLevel>();
+                var copiedLevels = new List<ISemMeaEnergyLevel>();
 
                 foreach (var energyLevel in semMeaSettings.EnergyLevels)
-                    temp.Add(SemMeaEnergyLevel.CreateFrom(energyLevel));
+                    copiedLevels.Add(SemMeaEnergyLevel.CreateFrom(energyLevel));
 
                 UnregisterAllLevelsPropertyChanges();
 
-                EnergyLevels = temp;
+                EnergyLevels = copiedLevels;
 
                 RegisterAllLevelsPropertyChanges();
             }
@@ -337,7 +337,7 @@ namespace Plugin.SEM.Model.Project
 
             if (ReferenceEnergyIndex == NoEnergyIndex)
             {
-                var previousEnergy = NoEnergyIndex;
+                var foundIndex = NoEnergyIndex;
                 for (int energyLevelIndex = 0; energyLevelIndex < NumberOfEnergyLevels; energyLevelIndex++)
                 {
                     var opticalDepth = FirstOpticalDepth + energyLevelIndex * OpticalSpacing;
@@ -347,14 +347,14 @@ namespace Plugin.SEM.Model.Project
 
                     // The reference is the first level whose landing energy is at least 1200. If
                     // none reaches it, the deepest level is used.
-                    if (previousEnergy == NoEnergyIndex && landingEnergy >= 1200)
+                    if (foundIndex == NoEnergyIndex && landingEnergy >= 1200)
                     {
-                        ReferenceEnergyIndex = previousEnergy = energyLevelIndex;
+                        ReferenceEnergyIndex = foundIndex = energyLevelIndex;
                         break;
                     }
                 }
 
-                if (previousEnergy == NoEnergyIndex)
+                if (foundIndex == NoEnergyIndex)
                 {
                     // With zero levels this leaves the index at -1, and ReferenceEnergyLevel then
                     // returns null.

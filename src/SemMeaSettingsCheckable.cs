@@ -373,13 +373,13 @@ namespace Plugin.SEM.Model.Project
         {
             // The returned array is the stored one, so writing into it changes the selection
             // directly. The index must be within its length or the write throws.
-            var actUsedEnergies = GetCorrectUsedEnergiesArray();
+            var usedEnergies = GetCorrectUsedEnergiesArray();
 
             // Last energy must never be deactivated. 
             // Tiling does not work with selected energies at all
-            if (value == false && !actUsedEnergies.Where((used, i) => used && i != index).Any()) return;
+            if (value == false && !usedEnergies.Where((used, i) => used && i != index).Any()) return;
 
-            actUsedEnergies[index] = value;
+            usedEnergies[index] = value;
 
             NotifyChangesOfUsedEnergies();
         }

@@ -67,19 +67,19 @@ namespace Plugin.SEM.Model.Project
           ( ( INotifyPropertyChanged )quad ).PropertyChanged -= this.Quad_PropertyChanged;
         }
       }
-      var qs = new List<IQuadDefinition>();
+      var quads = new List<IQuadDefinition>();
       // Quads are numbered 1 to 4, and the first one is the default reference quad.
       for( int i = 1; i <= 4; i++ )
       {
         var quad = new QuadDefinition( i );
         quad.PropertyChanged += this.Quad_PropertyChanged;
-        qs.Add( quad );
+        quads.Add( quad );
       }
 
-      this.ReferenceQuad = qs.First();
+      this.ReferenceQuad = quads.First();
       this.ReferenceQuad.Enabled = true;
 
-      this.Quads = new ReadOnlyCollection<IQuadDefinition>( qs );
+      this.Quads = new ReadOnlyCollection<IQuadDefinition>( quads );
     }
 
     /// <summary>

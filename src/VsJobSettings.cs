@@ -155,13 +155,13 @@ namespace Plugin.SEM.Model.Project
                 var old = PolishingParameters;
                 if (old != null)
                 {
-                    old.PropertyChanged -= settings_PropertyChanged;
+                    old.PropertyChanged -= PolishingParameters_PropertyChanged;
                 }
                 Set(value, nameof(PolishingParameters));
                 old = PolishingParameters;
                 if (old != null)
                 {
-                    old.PropertyChanged += settings_PropertyChanged;
+                    old.PropertyChanged += PolishingParameters_PropertyChanged;
                 }
             }
         }
@@ -238,8 +238,8 @@ namespace Plugin.SEM.Model.Project
         {
             // The setters may have hooked these instances already, so each is unhooked first and
             // is never hooked twice.
-            PolishingParameters.PropertyChanged -= settings_PropertyChanged;
-            PolishingParameters.PropertyChanged += settings_PropertyChanged;
+            PolishingParameters.PropertyChanged -= PolishingParameters_PropertyChanged;
+            PolishingParameters.PropertyChanged += PolishingParameters_PropertyChanged;
             SurfaceAnalysisAreaParameters.PropertyChanged -= SurfaceAnalysisAreaParameters_PropertyChanged;
             SurfaceAnalysisAreaParameters.PropertyChanged += SurfaceAnalysisAreaParameters_PropertyChanged;
         }
@@ -261,7 +261,7 @@ namespace Plugin.SEM.Model.Project
         /// </summary>
         /// <param name="sender">Sender Object.</param>
         /// <param name="e">Event Args.</param>
-        private void settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void PolishingParameters_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // A change inside the polishing parameters is reported as a change of the
             // PolishingParameters property on this object.

@@ -51,10 +51,10 @@ namespace Plugin.SEM.Model.Project.Material
             this.availableMaterialsInitialized = true;
 
             //try to load materials from the xml files
-            string materialFolderFolderPath = Path.Combine(Path.GetDirectoryName(this.GetType().Assembly.Location), "Materials");
-            if (Directory.Exists(materialFolderFolderPath))
+            string materialFolderPath = Path.Combine(Path.GetDirectoryName(this.GetType().Assembly.Location), "Materials");
+            if (Directory.Exists(materialFolderPath))
             {
-                string[] materialFiles = Directory.GetFiles(materialFolderFolderPath, "*.xml");
+                string[] materialFiles = Directory.GetFiles(materialFolderPath, "*.xml");
                 // Sorts by file name in descending order, for example "B.xml" before "A.xml". When
                 // two files share an ID, the one whose name sorts later wins, and the other is
                 // reported.

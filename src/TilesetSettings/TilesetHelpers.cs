@@ -89,11 +89,11 @@ namespace Plugin.SEM.Model.Project.TilesetSettings
                 if (semMeaSettings.NumberOfUsedEnergyLevels > 0)
                 {
                     //fill Energylevels
-                    foreach (var ITr in semMeaSettings.UsedEnergyLevels)
+                    foreach (var energyLevel in semMeaSettings.UsedEnergyLevels)
                     {
                         // IndexOf finds the first equal element, so the position is only right
                         // while each energy level object appears once in the list.
-                        int order = semMeaSettings.UsedEnergyLevels.ToList().IndexOf(ITr);
+                        int order = semMeaSettings.UsedEnergyLevels.ToList().IndexOf(energyLevel);
                         if (order >= numbers.Length)
                         {
                             // Input shorter than the level list repeats its last value, e.g. "4,2"
@@ -102,7 +102,7 @@ namespace Plugin.SEM.Model.Project.TilesetSettings
                         }
                         // validate always yields at least one number when it returns true, so
                         // numbers.Length - 1 is never negative here.
-                        ITr.NumberOfFrames = numbers[order];
+                        energyLevel.NumberOfFrames = numbers[order];
                     }
                 }
                 else // Energylevels empty
@@ -138,12 +138,12 @@ namespace Plugin.SEM.Model.Project.TilesetSettings
             int lastElement = numberOfFramesList.Count - 1;
             if (lastElement > 0)
             {
-                int maxIndex = numberOfFramesList[lastElement];
+                int lastValue = numberOfFramesList[lastElement];
                 for (; lastElement >= 0; lastElement--) // search iteratively equal elements 
                 {
                     // If all values are equal the loop runs to -1, and the increment restores
                     // index 0, so one value is written.
-                    if (numberOfFramesList[lastElement] != maxIndex) break; // ignore not equal elements by + 1, now move the lastElement to element, which is not equal or out of range index of list, so that less elements remains after else `break` statement,
+                    if (numberOfFramesList[lastElement] != lastValue) break; // ignore not equal elements by + 1, now move the lastElement to element, which is not equal or out of range index of list, so that less elements remains after else `break` statement,
                 }
                 // Trailing equal values are collapsed to their first occurrence, e.g. 4,2,2,2
                 // gives lastElement 1 and the string "4,2"; the reverse of how
