@@ -255,7 +255,7 @@ namespace Plugin.SEM.Model.Project
             }
 
             // Set after StartingEnergy, whose setter would reset it.
-            ReferenceEnergyIndex = -1;
+            ReferenceEnergyIndex = NoEnergyIndex;
 
             ResetTilesEnergyLevels();
 
