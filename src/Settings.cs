@@ -315,7 +315,7 @@ namespace Plugin.SEM.Model.Project
         public void Clear()
         {
             NumberOfSlices = 3;
-            // Equals 1E-07, written with the rounding of its double representation.
+            // Not the double nearest 1E-07 but the next one up, the result of 100 * 1e-9.
             SliceThickness = 1.0000000000000001E-07;
             CuttingVelocity = 0.0006;
             TakeImage = true;

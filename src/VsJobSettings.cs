@@ -275,8 +275,7 @@ namespace Plugin.SEM.Model.Project
              AlignAfterMSlices        = false;
              MSlices                  = 30;
              NMinutes                 = 300;
-             // This is the double nearest to 50e-9 (5.0000000000000004e-08 prints that way because
-             // 5e-8 has no exact binary form).
+             // Not the double nearest 50e-9 but the next one up, the result of 50 * 1e-9.
              SliceThickness           = 5.0000000000000004e-08;
              TotalDepthOfCuts         = 0;
              UserDepthOfCuts          = 0;
@@ -289,8 +288,8 @@ namespace Plugin.SEM.Model.Project
              CurrentSliceInSBFIJob    = 0;
              KnifeBeforeSlice         = 0.019;
              KnifeAfterSlice          = 0.017;
-             // This is the double nearest to 0.018, between KnifeAfterSlice at 0.017 and
-             // KnifeBeforeSlice at 0.019.
+             // Not the double nearest 0.018 but the next one up, the result of 18 * 1e-3; it lies
+             // between KnifeAfterSlice at 0.017 and KnifeBeforeSlice at 0.019.
              KnifeCameraCenter        = 0.018000000000000002;
              KnifeParkPosition        = 0.0;
              // Clear always installs fresh sub-objects, so after a reset neither one is shared
