@@ -187,15 +187,15 @@ namespace Plugin.SEM.Model.Project.Material
         /// <inheritdoc cref="IMaterialAZDensityCurve.GetLandingEnergy" />
         public double GetLandingEnergy(double depth)
         {
-            // fPar1 is GetDepth's prefactor: depth equals fPar1 times (energy / 1000) raised to
+            // The prefactor is GetDepth's: depth equals prefactor times (energy / 1000) raised to
             // A2, so this method is its inverse.
-            double fPar1 = A1 * A / (Density * Math.Pow(Z, A3));
+            double prefactor = A1 * A / (Density * Math.Pow(Z, A3));
             // Density, Z to the power A3 or A1 * A being zero gives infinity or NaN; a negative
             // ratio gives NaN for fractional 1 / A2.
-            double fPar2 = depth / fPar1;
-            // Round trip example: with fPar1 = 2 and A2 = 2, a depth of 8 gives fPar2 = 4 and an
-            // energy of 1000 * 4^0.5 = 2000.
-            return 1000.0 * Math.Pow(fPar2, 1.0 / A2);
+            double ratio = depth / prefactor;
+            // Round trip example: with prefactor = 2 and A2 = 2, a depth of 8 gives ratio = 4 and
+            // an energy of 1000 * 4^0.5 = 2000.
+            return 1000.0 * Math.Pow(ratio, 1.0 / A2);
         }
 
         /// <summary>
